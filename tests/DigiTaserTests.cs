@@ -94,6 +94,16 @@ namespace Drarevia.Tests
 		}
 
 		[Fact]
+		public void EdgeStartsWithinJumpOfTheSideAndStopsAtTheBottom()
+		{
+			// the edge runs down x = 1, so the colour left of it is read at x = 0, not at x = 1 - Jump
+			EdgeDigitizer digitizer = new EdgeDigitizer(Image(20, 30, (x, y) => x < 1 ? Color.Black : Color.White), 1, 0);
+			Assert.Equal(9, digitizer.ConvertPortion(100));
+			Assert.All(digitizer.X_points, x => Assert.Equal(1, x));
+			Assert.Equal(0, digitizer.ConvertPortion(100));
+		}
+
+		[Fact]
 		public void ConvertPortionResumesAndReturnsFewerAtTheBottom()
 		{
 			ColorDigitizer digitizer = new ColorDigitizer(Image(1, 10, (x, y) => y < 6 ? Color.White : Color.Red), 0, 0);

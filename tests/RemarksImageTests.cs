@@ -66,7 +66,7 @@ namespace Drarevia.Tests
 			Assert.False(File.Exists(missing));
 
 			string unknown = Path.Combine(Dir, "out.xyz");
-			Assert.Equal(300, Run(unknown, Remarks(), "400", "300"));
+			Assert.Equal(-1, Run(unknown, Remarks(), "400", "300"));
 			Assert.False(File.Exists(unknown));
 		}
 	}

@@ -164,10 +164,14 @@ public class EdgeDigitizer : Digitizer
 	{
 		if(Jump < 1){Jump = 1;}
 		if(Tolerance < 0){Tolerance = 0;}
+		if(IsCompleted)
+		{
+			return 0;
+		}
 		
-		// get the color of the line we are tracing
-		leftColor = m_Bitmap.GetPixel(Current_X - Jump,Current_Y);
-		rightColor = m_Bitmap.GetPixel(Current_X + Jump,Current_Y);
+		// get the color of the line we are tracing, from the nearest column inside the image
+		leftColor = m_Bitmap.GetPixel(Math.Max(Current_X - Jump, 0),Current_Y);
+		rightColor = m_Bitmap.GetPixel(Math.Min(Current_X + Jump, m_Bitmap.Width - 1),Current_Y);
 		Current_Y += Jump;
 		
 		int count = 0;

@@ -124,10 +124,9 @@ namespace Drarevia.Remarks_Image
                     bmp.Save(Destination, System.Drawing.Imaging.ImageFormat.Wmf);
                     break;
 
-                // An unrecognised or missing extension writes no file, yet Main still reports
-                // success.
+                // An unrecognised or missing extension writes no file, and Main reports a failure.
                 default:
-                    return;
+                    throw new ArgumentException("Unrecognised image file extension", "Destination");
             }
         }
     }
