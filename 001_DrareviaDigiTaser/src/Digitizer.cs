@@ -93,8 +93,7 @@ public class ColorDigitizer : Digitizer
 			{
 				X_points.Add(Current_X);
 				Y_points.Add(Current_Y);
-				string cstring = ColorConverter.ColorTo_000_String(c);
-				Colors.Add(cstring);
+				Colors.Add(ColorConverter.ColorTo_000_String(c));
 			}
 			
 			count++;
@@ -248,8 +247,7 @@ public class EdgeDigitizer : Digitizer
 			// add points to our collection
 			X_points.Add(Current_X);
 			Y_points.Add(Current_Y);
-			string cstring = "";
-			Colors.Add(cstring);
+			Colors.Add("");
 			
 			// iterate
 			count++;

@@ -44,7 +44,7 @@ namespace Drarevia.Remarks_Image
                 Pen blackPen = new Pen(Color.Black, 1);
                 // The first line is drawn one font height below the top, so 100 lines at a font
                 // height of 19 end at y = 1919, and Y must exceed that for all of them to show.
-                float hi = (float) drawFont.Height;
+                float hi = drawFont.Height;
                 int n = 0;
 
 
@@ -57,7 +57,7 @@ namespace Drarevia.Remarks_Image
                     sline = sline.Replace("\n", "");
                     sline = sline.Replace("\r", "");
                     graph.DrawString(sline, drawFont, Brushes.Black, 12, hi);
-                    hi += (float) drawFont.Height;
+                    hi += drawFont.Height;
                     n++;
                     // Stops after 100 lines; any further input is ignored.
                     if (n >= 100)
